@@ -125,6 +125,17 @@ namespace Nokia.CareSuite.Connectivity
         {
             this.internalConnections = new Collection<FuseConnectionInternal>();
             this.isDisposed = false;
+            this.fuseLoader = FuseLoaderFactory.CreateLoader();
+            this.fuseDetection = this.fuseLoader.Detection;
+            this.fuseProductPresence = this.fuseDetection.ProductPresence;
+            this.fuseProductIdentification = this.fuseDetection.ProductIdentification;
+            this.connectionServices = this.fuseLoader.ConnectionServices;
+            this.connectionServices.ConnectionAdded += this.HandleConnectionServicesOnConnectionAdded;
+            this.connectionServices.ConnectionRemoved += this.HandleConnectionServicesOnConnectionRemoved;
+            this.connectionServices.ConnectionModified += this.HandleConnectionServicesOnConnectionModified;
+            this.fuseProductPresence.ProductPresenceChanged += this.HandleFuseProductPresenceOnProductPresenceChanged;
+            this.fuseProductIdentification.ProductIdentified += this.HandleProductIdentificationOnProductIdentified;
+            this.UpdateConnectionsAndEvents();
         }
 
         /// <summary>
