@@ -321,18 +321,15 @@ namespace Nokia.CareSuite.Connectivity
             // Only clean this if dispose was not already called
             if (!this.isDisposed)
             {
-                // Event registrations are removed only for connections marked as having a product
-                // connected, and this happens before the COM objects below are released, since
-                // unregistering needs them still alive.
+                // Event registrations are removed for every listed connection, as each was
+                // registered when it was added, and this happens before the COM objects below are
+                // released, since unregistering needs them still alive.
                 foreach (FuseConnectionInternal connection in this.internalConnections)
                 {
-                    if (connection.ProductConnected)
-                    {
-                        // need to unregister first
-                        DtlConnectionIdentifier connectionIdentifier = this.connectionServices.GetConnectionIdentifier(connection.ConnectionId);
-                        this.fuseProductPresence.UnregisterProductPresenceEvents(connectionIdentifier);
-                        this.fuseProductIdentification.UnregisterProductIdentificationEvents(connectionIdentifier);
-                    }
+                    // need to unregister first
+                    DtlConnectionIdentifier connectionIdentifier = this.connectionServices.GetConnectionIdentifier(connection.ConnectionId);
+                    this.fuseProductPresence.UnregisterProductPresenceEvents(connectionIdentifier);
+                    this.fuseProductIdentification.UnregisterProductIdentificationEvents(connectionIdentifier);
                 }
 
                 // The COM objects are released in roughly the reverse order of their dependence,
@@ -754,12 +751,21 @@ namespace Nokia.CareSuite.Connectivity
         private string GetMediaType(DtlConnectionIdentifier connectionIdentifier)
         {
             DtlConnection connection = this.CreateDtlConnection();
-            connection.Attach(connectionIdentifier);
-            
+            string connectionConfiguration;
+            try
+            {
+                connection.Attach(connectionIdentifier);
+                connectionConfiguration = connection.GetConfiguration();
+            }
+            finally
+            {
+                // The temporary connection is released on every path, errors included.
+                ReleaseComObject(connection);
+            }
+
             // The configuration is read as space separated key:value items; the first item whose
             // key is BUS_NAME, compared without case, gives the media type. For example
             // "BUS_NAME:USB SPEED:HIGH" gives "USB".
-            string connectionConfiguration = connection.GetConfiguration();
             var items = connectionConfiguration.Split(' ');
 
             foreach (var item in items)
