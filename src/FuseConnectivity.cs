@@ -856,10 +856,10 @@ namespace Nokia.CareSuite.Connectivity
             // An unknown id reads as not present instead of throwing.
             if (connectionIdentifier != null)
             {
-                EnumDtlProductPresenceState product_presence = this.fuseDetection.ProductPresence.ReadProductPresence(connectionIdentifier);
+                EnumDtlProductPresenceState productPresence = this.fuseDetection.ProductPresence.ReadProductPresence(connectionIdentifier);
 
                 // Check if the media is connected / disconnected
-                if (product_presence == EnumDtlProductPresenceState.enumDtlProductPresenceStateConnectedProductPresent)
+                if (productPresence == EnumDtlProductPresenceState.enumDtlProductPresenceStateConnectedProductPresent)
                 {
                     isPresence = true;
                 }
