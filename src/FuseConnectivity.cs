@@ -180,8 +180,7 @@ namespace Nokia.CareSuite.Connectivity
         [CLSCompliant(false)]
         public DtlConnection CreateDtlConnection()
         {
-            DtlConnection newConnection = this.fuseLoader.CreateDtlConnection();
-            return newConnection;
+            return this.fuseLoader.CreateDtlConnection();
         }
 
         /// <summary>
@@ -615,8 +614,7 @@ namespace Nokia.CareSuite.Connectivity
                 // when a product type was returned, otherwise all three become empty strings.
                 if ((productIdentificationFields.AvailableIdentificationValues & (uint)EnumProductIdentification.PRODUCT_TYPE) > 0)
                 {
-                    var value = productIdentificationFields.GetIdentityValue(EnumProductIdentification.PRODUCT_TYPE);
-                    connection.ProductType = value;
+                    connection.ProductType = productIdentificationFields.GetIdentityValue(EnumProductIdentification.PRODUCT_TYPE);
 
                     // Each field is taken only when its bit is set in the available values mask,
                     // for example a mask with the type and id bits but not the model bit gives a
