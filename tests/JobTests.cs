@@ -60,7 +60,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 1: the links already plugged in are listed with their phone, the CU-4 link is not
+        /// The links already plugged in are listed with their phone, the CU-4 link is not
         /// </summary>
         [Fact]
         public void StartListsTheLinksAlreadyPluggedIn()
@@ -83,7 +83,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 2: a link plugged in is listed and reported, a CU-4 link is neither
+        /// A link plugged in is listed and reported, a CU-4 link is neither
         /// </summary>
         [Fact]
         public void PluggedInLinkIsAddedAndReported()
@@ -100,7 +100,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 3: a link taken out is removed and reported; a CU-4 link taken out is forgotten
+        /// A link taken out is removed and reported; a CU-4 link taken out is forgotten
         /// </summary>
         [Fact]
         public void TakenOutLinkIsRemovedAndReported()
@@ -124,7 +124,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 4: a modified link gets its new name and is reported
+        /// A modified link gets its new name and is reported
         /// </summary>
         [Fact]
         public void ModifiedLinkIsRenamedAndReported()
@@ -141,7 +141,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 5: a phone put on and taken off sets the presence, and each change is reported
+        /// A phone put on and taken off sets the presence, and each change is reported
         /// </summary>
         [Fact]
         public void PhonePutOnAndTakenOffIsReported()
@@ -164,7 +164,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 6: an identified phone's fields are taken and reported
+        /// An identified phone's fields are taken and reported
         /// </summary>
         [Fact]
         public void IdentifiedPhoneIsReported()
@@ -185,7 +185,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 7: a refresh reads the phone again on a pool thread and reports it
+        /// A refresh reads the phone again on a pool thread and reports it
         /// </summary>
         [Fact]
         public void RefreshReadsThePhoneAgain()
@@ -205,7 +205,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 8: DTL connections are attached to links, telling which one is paired with the service adapter
+        /// DTL connections are attached to links, telling which one is paired with the service adapter
         /// </summary>
         [Fact]
         public void DtlConnectionIsAttachedWithThePairing()
@@ -239,7 +239,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 9: the service adapter connection is attached to the CU-4 link
+        /// The service adapter connection is attached to the CU-4 link
         /// </summary>
         [Fact]
         public void ServiceAdapterConnectionIsAttachedToTheCu4Link()
@@ -255,7 +255,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Job 10: after Dispose, a link with a phone delivers no more events
+        /// After Dispose, a link with a phone delivers no more events
         /// </summary>
         [Fact]
         public void DisposeUnregistersTheLinksWithAPhone()
